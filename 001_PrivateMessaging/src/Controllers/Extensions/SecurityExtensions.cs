@@ -33,8 +33,8 @@ namespace PrivateMessaging.Controllers.Extensions
             // for them.
             if (action != EActionType.LifeTick)
             {
-                MessageResult resultObject = JsonConvert.DeserializeObject<MessageResult>(resultJson);
-                String decryptedJson = SharedContentModel.serviceBinder.getPrivateMessagingService().Controllers.secController.DecryptMessage(resultObject);
+                MessageResult resultMessage = JsonConvert.DeserializeObject<MessageResult>(resultJson);
+                String decryptedJson = SharedContentModel.serviceBinder.getPrivateMessagingService().Controllers.secController.DecryptMessage(resultMessage);
                 return JsonConvert.DeserializeObject<resultObject>(decryptedJson);
             }
 

@@ -1,0 +1,8 @@
+namespace PrivateMessaging.Models.WebApi
+{
+    public class WebApiAddRemoveContactModel
+    {
+        public int userId { get; set; }
+        public int contactUserId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PrivateMessaging.Models.WebApi
+{
+    public class WebApiAddRemoveMessageModel
+    {
+        public int messageId { get; set; }
+    }
+}
