@@ -74,7 +74,7 @@ namespace PrivateMessaging
         }
         private void _lv_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            string username = choices[e.Position];
+            string username = _adapter.GetItem(e.Position);
             AlertDialog.Builder builder = new AlertDialog.Builder(this);
             builder.SetMessage(Html.FromHtml("Do you want to add <b>" + username + "</b> to your contacts ?"));
             builder.SetPositiveButton("Yes", delegate { addContactClicked(username); });

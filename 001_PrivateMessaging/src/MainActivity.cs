@@ -93,10 +93,6 @@ namespace PrivateMessaging
 
             adaptor.AddFragmentView((i, v, b) =>
             {
-                // Each page factory sets selectedTab when its page is inflated. Until the tab
-                // callback fires, selectedTab reflects the page built most recently rather than
-                // the one on screen.
-                selectedTab = ESelectedTab.Messages;
                 View view = i.Inflate(Resource.Layout.SwipeListView, v, false);
                 ListView lstView = view.FindViewById<ListView>(Resource.Id.lstViewData);
                 Button btnAddContact = view.FindViewById<Button>(Resource.Id.btnAddNewMessageOrContact);
@@ -120,7 +116,6 @@ namespace PrivateMessaging
             });
             adaptor.AddFragmentView((i, v, b) =>
             {
-                selectedTab = ESelectedTab.Contacts;
                 View view = i.Inflate(Resource.Layout.SwipeListView, v, false);
                 ListView lstView = view.FindViewById<ListView>(Resource.Id.lstViewData);
                 Button btnAddContact = view.FindViewById<Button>(Resource.Id.btnAddNewMessageOrContact);
