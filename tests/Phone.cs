@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -147,7 +148,7 @@ namespace PrivateMessaging.Tests
         public readonly string Name;
         public readonly int Pin = 12345678;
         public readonly int Id;
-        public readonly List<tblMessage> Received = new List<tblMessage>();
+        public readonly ConcurrentQueue<tblMessage> Received = new ConcurrentQueue<tblMessage>();
 
         public Peer(string name)
         {
@@ -157,7 +158,7 @@ namespace PrivateMessaging.Tests
             publicKey = security.PublicKeyXML;
             var connection = new HubConnection(ServerFixture.Url);
             hub = connection.CreateHubProxy("PrivateMessagingHub");
-            hub.On<string>("newMessageReceived", message => Received.Add(Decrypt<tblMessage>(message)));
+            hub.On<string>("newMessageReceived", message => Received.Enqueue(Decrypt<tblMessage>(message)));
             connection.Start().Wait();
             serverKey = hub.Invoke<string>("getRSAKey").Result;
             Id = Call<WebApiAuthRegisterResponseModel>(EActionType.Registration, new WebApiAuthRegisterModel { Username = Name, Pin = Pin }).UserId;
