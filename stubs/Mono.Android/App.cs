@@ -161,8 +161,10 @@ namespace Android.App
         public void Show()
         {
             Device.Dialog = this;
-            Device.Print("dialog: " + message + " (yes/no)");
+            Device.Print(ToString());
         }
+
+        public override string ToString() { return "dialog: " + message + " (yes/no)"; }
 
         public class Builder
         {

@@ -81,7 +81,7 @@ namespace Android
             {
                 Generation++;
                 App = appAssembly;
-                string dir = AppContext_BaseDirectory;
+                string dir = System.AppContext.BaseDirectory;
                 Package = (string)XDocument.Load(Path.Combine(dir, "Properties", "AndroidManifest.xml")).Root.Attribute("package");
                 Strings = XDocument.Load(Path.Combine(dir, "Resources", "values", "Strings.xml")).Root.Elements("string")
                     .ToDictionary(e => (string)e.Attribute("name"), e => e.Value);
@@ -92,8 +92,6 @@ namespace Android
                 return 0;
             });
         }
-
-        static string AppContext_BaseDirectory { get { return System.AppContext.BaseDirectory; } }
 
         /// <summary>Starts the activity marked MainLauncher.</summary>
         public static void Launch()
@@ -144,7 +142,7 @@ namespace Android
                 case "menu":
                     var menu = Menu;
                     Menu = null;
-                    var item = menu.Items.OrderBy(i => i.Order).ElementAt(int.Parse(parts[1]));
+                    var item = menu.Ordered.ElementAt(int.Parse(parts[1]));
                     menu.Owner.OnContextItemSelected(item);
                     break;
                 case "tab": top.ActionBar.SelectTab(top.ActionBar.tabs[int.Parse(parts[1])]); break;
@@ -254,7 +252,7 @@ namespace Android
             owner.OnCreateContextMenu(menu, view, info);
             if (menu.Items.Count == 0) return;
             Menu = menu;
-            Print("menu: " + menu.Title + ": " + string.Join(", ", menu.Items.OrderBy(i => i.Order).Select((i, n) => $"{n}: {i.Title}")));
+            Print(menu.ToString());
         }
 
         /// <summary>The views a person sees: a view pager shows only its current page.</summary>
@@ -294,8 +292,8 @@ namespace Android
                         Print($"    {i}: " + string.Join(" | ", Visible(list.Adapter.GetView(i, null, list)).OfType<TextView>().Select(t => t.Text)));
                 }
             }
-            if (Dialog != null) Print("dialog: " + Dialog.message + " (yes/no)");
-            if (Menu != null) Print("menu: " + Menu.Title + ": " + string.Join(", ", Menu.Items.OrderBy(i => i.Order).Select((i, n) => $"{n}: {i.Title}")));
+            if (Dialog != null) Print(Dialog.ToString());
+            if (Menu != null) Print(Menu.ToString());
         }
 
         internal static int ResourceId(string kind, string name)

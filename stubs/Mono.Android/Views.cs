@@ -121,6 +121,8 @@ namespace Android.Views
         internal List<MenuItem> Items = new List<MenuItem>();
         public ContextMenu(Activity owner, IContextMenuContextMenuInfo info) { Owner = owner; Info = info; }
         public IContextMenu SetHeaderTitle(string title) { Title = title; return this; }
+        internal IEnumerable<MenuItem> Ordered { get { return Items.OrderBy(i => i.Order); } }
+        public override string ToString() { return "menu: " + Title + ": " + string.Join(", ", Ordered.Select((i, n) => $"{n}: {i.Title}")); }
 
         public IMenuItem Add(int groupId, int itemId, int order, string title)
         {
