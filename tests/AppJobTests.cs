@@ -138,7 +138,6 @@ namespace PrivateMessaging.Tests
             newer.Send(user, "second");
             user.AddContact(older);
             SignIn(user);
-            WaitFor(() => Device.Invoke(() => Device.Top.CurrentFocus != null), "the messages list");
             var rows = Rows();
             Assert.Equal(2, rows.Count);
             Assert.Equal(newer.Name + " | Message received less than a second ago.", rows[0]);
@@ -234,7 +233,6 @@ namespace PrivateMessaging.Tests
             var sender = new Peer("sam");
             sender.Send(user, "read me");
             SignIn(user);
-            WaitFor(() => Device.Invoke(() => Device.Top.CurrentFocus != null), "the messages list");
             Do("item lstViewData 0");
             Screen<WriteMessageActivity>();
             Assert.Equal("read me", Text(Resource.Id.txtViewReplyMessageContent));
@@ -248,7 +246,6 @@ namespace PrivateMessaging.Tests
             var sender = new Peer("sid");
             sender.Send(user, "delete me");
             SignIn(user);
-            WaitFor(() => Device.Invoke(() => Device.Top.CurrentFocus != null), "the messages list");
             Do("hold lstViewData 0");
             Expect("menu: Message Actions: 0: Delete Message");
             Do("menu 0");
@@ -264,7 +261,6 @@ namespace PrivateMessaging.Tests
             var late = new Peer("lee");
             sender.Send(user, "old");
             SignIn(user);
-            WaitFor(() => Device.Invoke(() => Device.Top.CurrentFocus != null), "the messages list");
             late.Send(user, "new");
             WaitFor(() => Rows().Count == 2, "the new message");
             Assert.StartsWith(late.Name + " | ", Rows()[0]);

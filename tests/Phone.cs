@@ -123,7 +123,7 @@ namespace PrivateMessaging.Tests
             });
         }
 
-        /// <summary>Signs user in from the registration screen of a new device; the main screen is shown after.</summary>
+        /// <summary>Signs user in from the registration screen of a new device; the main screen and its list are shown after.</summary>
         public static string SignIn(Peer user)
         {
             string home = NewHome();
@@ -134,6 +134,7 @@ namespace PrivateMessaging.Tests
             Do("click btnAuthenticateOnRegisterPage");
             Screen<MainActivity>();
             Expect("toast: Authentication succeeded.");
+            WaitFor(() => Device.Invoke(() => Device.Top.CurrentFocus != null), "the list on screen");
             return home;
         }
     }
