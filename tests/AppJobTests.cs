@@ -265,6 +265,17 @@ namespace PrivateMessaging.Tests
             WaitFor(() => Rows().Count == 2, "the new message");
             Assert.StartsWith(late.Name + " | ", Rows()[0]);
             Expect("sound: notification");
+
+            // One that arrives while the Contacts tab is shown is at the top on return.
+            Do("tab 1");
+            sender.Send(user, "while on contacts");
+            Expect("sound: notification");
+            Do("tab 0");
+            Assert.Equal(3, Rows().Count);
+            Assert.StartsWith(sender.Name + " | ", Rows()[0]);
+            Do("item lstViewData 0");
+            Screen<WriteMessageActivity>();
+            Assert.Equal("while on contacts", Text(Resource.Id.txtViewReplyMessageContent));
         }
 
         [Fact]

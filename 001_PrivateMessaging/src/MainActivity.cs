@@ -57,9 +57,9 @@ namespace PrivateMessaging
             base.OnCreate(bundle);
             SharedContentModel.serviceBinder.getPrivateMessagingService().runningInBackground = false;
             var _serverContent = SharedContentModel.serverContent;
-            // The service calls this on every tab change. Each branch rebuilds the list of
-            // whichever page currently holds focus. CurrentFocus can be null while the view is
-            // being laid out, so the rebuild is skipped then.
+            // The service calls this on every tab change. Each branch rebuilds the list of the
+            // selected tab, whose page already holds focus. CurrentFocus can be null while the
+            // view is being laid out, so the rebuild is skipped then.
             SharedContentModel.selectedTabCallback = new Action<ESelectedTab>((ESelectedTab tab) =>
             {
                 selectedTab = tab;
@@ -69,14 +69,14 @@ namespace PrivateMessaging
                     {
                         if (this.CurrentFocus != null)
                         {
-                            createMessageListViewContent();
+                            createContactListViewContent();
                         }
                     }
                     else if (selectedTab == ESelectedTab.Messages)
                     {
                         if (this.CurrentFocus != null)
                         {
-                            createContactListViewContent();
+                            createMessageListViewContent();
                         }
                     }
                 });

@@ -36,6 +36,21 @@ namespace Android
 
         public static Activity Top { get { return Stack.LastOrDefault(); } }
 
+        // The UI thread runs from the first use of the device, so that work posted before Start runs too.
+        static Device()
+        {
+            uiThread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new UiContext());
+                foreach (var action in queue.GetConsumingEnumerable())
+                {
+                    try { action(); }
+                    catch (Exception e) { Print("exception: " + e); }
+                }
+            }) { IsBackground = true, Name = "ui" };
+            uiThread.Start();
+        }
+
         public static void Print(string line)
         {
             lock (Log) { Log.Add(line); }
@@ -64,19 +79,6 @@ namespace Android
         /// <summary>Resets the device for the app in appAssembly: no activities, services, receivers or notifications.</summary>
         public static void Start(Assembly appAssembly)
         {
-            if (uiThread == null)
-            {
-                uiThread = new Thread(() =>
-                {
-                    SynchronizationContext.SetSynchronizationContext(new UiContext());
-                    foreach (var action in queue.GetConsumingEnumerable())
-                    {
-                        try { action(); }
-                        catch (Exception e) { Print("exception: " + e); }
-                    }
-                }) { IsBackground = true, Name = "ui" };
-                uiThread.Start();
-            }
             Invoke(() =>
             {
                 Generation++;

@@ -216,9 +216,10 @@ namespace Android.Support.V4.View
         {
             if (item == CurrentItem) return;
             CurrentItem = item;
+            // As Android's pager does, the new page takes focus at once, before the listeners run.
+            var focus = Device.Visible(this).FirstOrDefault(v => v is EditText || v is ListView);
+            if (focus != null) focus.RequestFocus();
             listeners.ForEach(l => l.OnPageSelected(item));
-            var activity = context as Activity;
-            if (activity != null) Device.Post(() => Device.FocusFirst(activity));
         }
 
         public interface IOnPageChangeListener
