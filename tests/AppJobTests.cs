@@ -8,6 +8,7 @@ using PrivateMessaging.Controllers.Extensions;
 using PrivateMessaging.Models;
 using PrivateMessaging.Models.Enums;
 using PrivateMessaging.Models.WebApi;
+using PrivateMessaging.Service;
 using Xunit;
 using static PrivateMessaging.Tests.Phone;
 
@@ -60,6 +61,8 @@ namespace PrivateMessaging.Tests
 
             Do("type txtUsernameOnRegisterPage newcomer");
             Do("type txtPinOnRegisterPage 12345678");
+            Assert.Null(Error(Resource.Id.txtUsernameOnRegisterPage));
+            Assert.Null(Error(Resource.Id.txtPinOnRegisterPage));
             Do("type txtRegistrationTokenOnRegisterPage wrong");
             Do("click btnRegisterOnRegisterPage");
             Expect("toast: Invalid Registration Token.");
@@ -333,13 +336,25 @@ namespace PrivateMessaging.Tests
             Thread.Sleep(1000);
             Assert.False(new ServiceController().serviceRunning(Application.Context, "com.privatemessaging.privatemessaging"));
 
-            string home = SignIn(new Peer("boo"));
-            foreach (var action in new[] { Android.Content.Intent.ActionBootCompleted, Android.Content.Intent.ActionAirplaneModeChanged })
-            {
-                Start(home, false);
-                Device.Invoke(() => { Device.SendBroadcast(action); return 0; });
-                WaitFor(() => new ServiceController().serviceRunning(Application.Context, "com.privatemessaging.privatemessaging"), "the service");
-            }
+            var user = new Peer("boo");
+            string home = SignIn(user);
+            Start(home, false);
+            Device.Invoke(() => { Device.SendBroadcast(Android.Content.Intent.ActionAirplaneModeChanged); return 0; });
+            WaitFor(() => new ServiceController().serviceRunning(Application.Context, "com.privatemessaging.privatemessaging"), "the service");
+
+            // After a boot the service alone runs, in the background: a message notifies and opens behind the PIN.
+            Do("reboot");
+            Expect("phone rebooted");
+            WaitFor(() => Device.Invoke(() => Device.Services.Values.OfType<PrivateMessagingService>().Any(s => s.Controllers.keys != null)), "the service's keys");
+            Thread.Sleep(1000);
+            new Peer("bot").Send(user, "after boot");
+            Expect("notification: Private Messaging: You have received a new message.");
+            Do("notification 0");
+            Screen<IdentifyPinActivity>();
+            Do("type txtPinOnPinPage " + user.Pin);
+            Do("key txtPinOnPinPage done");
+            Screen<WriteMessageActivity>();
+            Assert.Equal("after boot", Text(Resource.Id.txtViewReplyMessageContent));
         }
 
         [Fact]

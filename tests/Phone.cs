@@ -66,13 +66,6 @@ namespace PrivateMessaging.Tests
         public static void Start(string home, bool launch = true)
         {
             Environment.SetEnvironmentVariable("HOME", home);
-            SharedContentModel.serviceBinder = null;
-            SharedContentModel.serviceBinderConnection = null;
-            SharedContentModel.serverContent = null;
-            SharedContentModel.navigatedFromAddContact = false;
-            SharedContentModel.selectedTabCallback = null;
-            SharedContentModel.viewMessageModel = null;
-            SharedContentModel.createMessageReceiver = null;
             Device.Start(typeof(SplashActivity).Assembly);
             mark = 0;
             if (launch) Device.Launch();

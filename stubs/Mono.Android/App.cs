@@ -244,10 +244,15 @@ namespace Android.App
 
     public class NotificationManager
     {
+        readonly Context context;
+        internal NotificationManager(Context context) { this.context = context; }
+
         public void Notify(int id, Notification notification)
         {
             Device.RunOnUi(() =>
             {
+                // A service of the app's process before a restart of the phone shows nothing.
+                if (context.generation != Device.Generation) return;
                 Device.Notifications.RemoveAll(n => n.id == id);
                 notification.id = id;
                 Device.Notifications.Add(notification);

@@ -23,7 +23,7 @@ namespace Android.Content
                 case ActivityService: return new ActivityManager();
                 case ConnectivityService: return new Android.Net.ConnectivityManager();
                 case InputMethodService: return new Android.Views.InputMethods.InputMethodManager();
-                case NotificationService: return new NotificationManager();
+                case NotificationService: return new NotificationManager(this);
             }
             return null;
         }

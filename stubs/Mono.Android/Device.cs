@@ -25,7 +25,7 @@ namespace Android
         internal static string Package = "";
         internal static Dictionary<string, string> Strings = new Dictionary<string, string>();
         internal static List<Activity> Stack = new List<Activity>();
-        internal static Dictionary<Type, Service> Services = new Dictionary<Type, Service>();
+        public static Dictionary<Type, Service> Services = new Dictionary<Type, Service>();
         internal static List<KeyValuePair<BroadcastReceiver, IntentFilter>> Receivers = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
         internal static AlertDialog Dialog;
         internal static ContextMenu Menu;
@@ -81,18 +81,29 @@ namespace Android
         {
             Invoke(() =>
             {
-                Generation++;
                 App = appAssembly;
-                string dir = System.AppContext.BaseDirectory;
-                Package = (string)XDocument.Load(Path.Combine(dir, "Properties", "AndroidManifest.xml")).Root.Attribute("package");
-                Strings = XDocument.Load(Path.Combine(dir, "Resources", "values", "Strings.xml")).Root.Elements("string")
-                    .ToDictionary(e => (string)e.Attribute("name"), e => e.Value);
-                Stack.Clear(); Services.Clear(); Receivers.Clear(); Notifications.Clear();
+                Reset();
                 lock (Log) { Log.Clear(); }
-                Dialog = null; Menu = null; InBackground = false;
-                AppContext = new Application();
                 return 0;
             });
+        }
+
+        /// <summary>A restart of the phone: the app's process ends with its activities, services, receivers and notifications; its files stay.</summary>
+        static void Reset()
+        {
+            Generation++;
+            string dir = System.AppContext.BaseDirectory;
+            Package = (string)XDocument.Load(Path.Combine(dir, "Properties", "AndroidManifest.xml")).Root.Attribute("package");
+            Strings = XDocument.Load(Path.Combine(dir, "Resources", "values", "Strings.xml")).Root.Elements("string")
+                .ToDictionary(e => (string)e.Attribute("name"), e => e.Value);
+            Stack.Clear(); Services.Clear(); Receivers.Clear(); Notifications.Clear();
+            Dialog = null; Menu = null; InBackground = false;
+            AppContext = new Application();
+            // A new process starts the app's static fields at their defaults.
+            foreach (var field in App.GetTypes().Where(t => !t.ContainsGenericParameters)
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly))
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
         }
 
         /// <summary>Starts the activity marked MainLauncher.</summary>
@@ -128,7 +139,7 @@ namespace Android
                 case "type":
                     var text = (TextView)Find(top, parts[1]);
                     text.RequestFocus();
-                    text.Text = parts.Length > 2 ? parts[2] : "";
+                    text.Type(parts.Length > 2 ? parts[2] : "");
                     break;
                 case "key":
                     ((TextView)Find(top, parts[1])).RaiseEditorAction(parts[2] == "done" ? Views.InputMethods.ImeAction.Done : Views.InputMethods.ImeAction.Next);
@@ -171,6 +182,11 @@ namespace Android
                     break;
                 case "notification": Notifications[int.Parse(parts[1])].Open(); break;
                 case "broadcast": SendBroadcast(parts[1]); break;
+                case "reboot":
+                    Reset();
+                    Print("phone rebooted");
+                    SendBroadcast(Intent.ActionBootCompleted);
+                    break;
                 default: Print("unknown command: " + parts[0]); break;
             }
         }

@@ -13,9 +13,10 @@ namespace Android.Widget
 {
     public class TextView : View
     {
-        string text = "";
+        string text = "", error;
+        bool errorSet;
         public TextView(Context context) : base(context) { }
-        public string Error { get; set; }
+        public string Error { get { return error; } set { error = value; errorSet = true; } }
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler<EditorActionEventArgs> EditorAction;
 
@@ -26,6 +27,14 @@ namespace Android.Widget
         }
 
         public void SetText(int resid) { Text = context.GetString(resid); }
+
+        /// <summary>Text typed by the user clears the error, unless the app sets one while handling it.</summary>
+        internal void Type(string typed)
+        {
+            errorSet = false;
+            Text = typed;
+            if (!errorSet) error = null;
+        }
         public void SetTextColor(Color color) { }
 
         internal void RaiseEditorAction(ImeAction action) { EditorAction?.Invoke(this, new EditorActionEventArgs(action)); }

@@ -33,7 +33,7 @@ namespace PrivateMessaging.Service
         ConnectionState lastConnectionStatus = ConnectionState.Disconnected;
         Timer lifeTickTimer;
 
-        public bool runningInBackground { get; set; }
+        public bool runningInBackground { get; set; } = true;
         public PrivateMessagingServiceSharedModel Controllers { get; set; }
         public ConnectionState ConnectionStatus { get { return Controllers.signalR.ConnectionStatus; } }
 
