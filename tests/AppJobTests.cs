@@ -148,7 +148,8 @@ namespace PrivateMessaging.Tests
 
             Do("tab 1");
             WaitFor(() => Rows()[0].StartsWith(older.Name), "the contacts list");
-            Assert.Matches(@"^Last seen \d+ hours and \d+ minutes ago\.$", Rows().Single().Split(" | ")[1]);
+            // A contact that has not been online since it registered, moments ago.
+            Assert.Equal(older.Name + " | Online now.", Rows().Single());
             Do("tab 0");
             WaitFor(() => Rows().Count == 2, "the messages list again");
         }
@@ -288,8 +289,9 @@ namespace PrivateMessaging.Tests
             var contact = new Peer("tom");
             user.AddContact(contact);
             SignIn(user);
+            Device.Invoke(() => SharedContentModel.serverContent.Users.Single(u => u.Id == contact.Id).LastLifeTick = DateTimeOffset.Now.AddMinutes(-150));
             Do("tab 1");
-            WaitFor(() => Rows()[0].StartsWith(contact.Name + " | Last seen"), "the contact");
+            WaitFor(() => Rows()[0] == contact.Name + " | Last seen 2 hours and 30 minutes ago.", "the contact");
             contact.LifeTick();
             WaitFor(() => Rows()[0] == contact.Name + " | Online now.", "Online now.");
         }
@@ -321,11 +323,18 @@ namespace PrivateMessaging.Tests
         public void LostConnectionGoesBackToTheSplashScreenWhichConnectsAgain()
         {
             var user = new Peer("cid");
+            var sender = new Peer("cal");
+            sender.Send(user, "before the restart");
             SignIn(user);
             server.Restart();
             Expect("toast: Connection was lost, reconnecting...");
             Screen<SplashActivity>();
             Screen<IdentifyPinActivity>();
+            // The server keeps its key pair and accounts: the PIN opens the messages of before.
+            Do("type txtPinOnPinPage " + user.Pin);
+            Do("key txtPinOnPinPage done");
+            Screen<MainActivity>();
+            WaitFor(() => Rows()[0].StartsWith(sender.Name + " | "), "the message of before");
         }
 
         [Fact]

@@ -26,16 +26,18 @@ namespace PrivateMessaging.Tests
     {
         public static readonly string Url = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "values", "Strings.xml"))
             .Root.Elements("string").First(e => (string)e.Attribute("name") == "ServerUrl").Value;
+        // The folder of the server's state file: new for each fixture, kept across a restart.
+        readonly string folder = Path.Combine(Path.GetTempPath(), "pm-tests", "server-" + Guid.NewGuid().ToString("N"));
         Process process;
 
-        public ServerFixture() { Start(); }
+        public ServerFixture() { Directory.CreateDirectory(folder); Start(); }
 
         void Start()
         {
             string bin = AppContext.BaseDirectory.TrimEnd('/');
             string dll = Path.Combine(bin, "..", "..", "..", "..", "stubs", "PrivateMessagingServer", "bin",
                 new DirectoryInfo(bin).Parent.Name, "net10.0", "PrivateMessagingServer.dll");
-            process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\"") { RedirectStandardOutput = true });
+            process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\"") { RedirectStandardOutput = true, WorkingDirectory = folder });
             process.BeginOutputReadLine();
             var http = new HttpClient();
             Phone.WaitFor(() => { try { return http.GetAsync(Url + "signalr/negotiate").Result.IsSuccessStatusCode; } catch { return false; } }, "the server");

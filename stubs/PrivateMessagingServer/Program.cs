@@ -1,6 +1,7 @@
 // Stand-in for the messaging server (see README): the hub PrivateMessagingHub over the classic
-// SignalR long-polling wire, on the URL of the app's ServerUrl string resource. Users, contacts and
-// messages are kept in memory; requests and replies go through the project's crypto library.
+// SignalR long-polling wire, on the URL of the app's ServerUrl string resource. Its key pair, users,
+// contacts and messages are kept in PrivateMessagingServer.json in the folder it runs in;
+// requests and replies go through the project's crypto library.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,8 +51,19 @@ namespace PrivateMessagingServer
         public int MessageId;
     }
 
+    /// <summary>What the server keeps across restarts.</summary>
+    class State
+    {
+        public string PrivateKeyXML;
+        public List<tblUser> Users;
+        public Dictionary<int, List<int>> Contacts;
+        public List<tblMessage> Messages;
+        public int LastMessageId;
+    }
+
     class Hub
     {
+        const string stateFile = "PrivateMessagingServer.json";
         readonly object sync = new object();
         readonly Dictionary<string, Connection> connections = new Dictionary<string, Connection>();
         readonly SecurityController security = new SecurityController();
@@ -64,7 +76,19 @@ namespace PrivateMessagingServer
         public Hub()
         {
             security.Initialize();
-            security.CreateNewRSAKeySet();
+            if (File.Exists(stateFile))
+            {
+                var state = JsonConvert.DeserializeObject<State>(File.ReadAllText(stateFile));
+                security.LoadRSAKey(state.PrivateKeyXML);
+                users = state.Users;
+                contacts = state.Contacts;
+                messages = state.Messages;
+                lastMessageId = state.LastMessageId;
+            }
+            else
+            {
+                security.CreateNewRSAKeySet();
+            }
             // Kept here: PublicKeyXML changes once EncryptMessage has loaded a client's key.
             publicKey = security.PublicKeyXML;
         }
@@ -130,7 +154,11 @@ namespace PrivateMessagingServer
                 case "getrsakey": return publicKey;
                 case "registerforgroup": connection.Groups.Add((string)args[0]); return null;
                 case "unregisterforgroup": connection.Groups.Remove((string)args[0]); return null;
-                case "genericaction": return GenericAction((EActionType)(int)args[0], JsonConvert.DeserializeObject<WebApiRequestModel>((string)args[1]));
+                case "genericaction":
+                    string reply = GenericAction((EActionType)(int)args[0], JsonConvert.DeserializeObject<WebApiRequestModel>((string)args[1]));
+                    File.WriteAllText(stateFile, JsonConvert.SerializeObject(new State { PrivateKeyXML = security.PrivateKeyXML, Users = users,
+                        Contacts = contacts, Messages = messages, LastMessageId = lastMessageId }));
+                    return reply;
             }
             throw new InvalidOperationException("Unknown hub method " + method);
         }
@@ -147,7 +175,7 @@ namespace PrivateMessagingServer
                     tblUser newUser = null;
                     if (!users.Any(u => u.Username == registration.Username))
                     {
-                        newUser = new tblUser { Id = users.Count + 1, Username = registration.Username, Pin = registration.Pin, PublicKey = request.ClientPublicKey };
+                        newUser = new tblUser { Id = users.Count + 1, Username = registration.Username, Pin = registration.Pin, PublicKey = request.ClientPublicKey, LastLifeTick = DateTimeOffset.Now };
                         users.Add(newUser);
                         contacts[newUser.Id] = new List<int>();
                     }
