@@ -304,13 +304,7 @@ namespace PrivateMessaging.Tests
             SignIn(user);
             Do("home");
             sender.Send(user, "while away");
-            Expect("notification: Private Messaging: You have received a new message.");
-            Do("notification 0");
-            Screen<IdentifyPinActivity>();
-            Do("type txtPinOnPinPage " + user.Pin);
-            Do("key txtPinOnPinPage done");
-            Screen<WriteMessageActivity>();
-            Assert.Equal("while away", Text(Resource.Id.txtViewReplyMessageContent));
+            OpenTheNotificationBehindThePin(user, "while away");
 
             Do("back");
             Screen<MainActivity>();
@@ -357,13 +351,7 @@ namespace PrivateMessaging.Tests
             WaitFor(() => Device.Invoke(() => Device.Services.Values.OfType<PrivateMessagingService>().Any(s => s.Controllers.keys != null)), "the service's keys");
             Thread.Sleep(1000);
             new Peer("bot").Send(user, "after boot");
-            Expect("notification: Private Messaging: You have received a new message.");
-            Do("notification 0");
-            Screen<IdentifyPinActivity>();
-            Do("type txtPinOnPinPage " + user.Pin);
-            Do("key txtPinOnPinPage done");
-            Screen<WriteMessageActivity>();
-            Assert.Equal("after boot", Text(Resource.Id.txtViewReplyMessageContent));
+            OpenTheNotificationBehindThePin(user, "after boot");
         }
 
         [Fact]

@@ -18,6 +18,7 @@ using PrivateMessaging.Models.Enums;
 using PrivateMessaging.Models.WebApi;
 using PrivateMessaging.RSA.Controllers;
 using PrivateMessaging.RSA.Models;
+using Xunit;
 
 namespace PrivateMessaging.Tests
 {
@@ -116,6 +117,18 @@ namespace PrivateMessaging.Tests
                     ? ((TextView)row).Text
                     : row.FindViewById<TextView>(Resource.Id.listRowItemText).Text + " | " + row.FindViewById<TextView>(Resource.Id.listRowItemSmallText).Text).ToList();
             });
+        }
+
+        /// <summary>Waits for the new message's notification and opens it: the PIN screen, then the message with text.</summary>
+        public static void OpenTheNotificationBehindThePin(Peer user, string text)
+        {
+            Expect("notification: Private Messaging: You have received a new message.");
+            Do("notification 0");
+            Screen<IdentifyPinActivity>();
+            Do("type txtPinOnPinPage " + user.Pin);
+            Do("key txtPinOnPinPage done");
+            Screen<WriteMessageActivity>();
+            Assert.Equal(text, Text(Resource.Id.txtViewReplyMessageContent));
         }
 
         /// <summary>Signs user in from the registration screen of a new device; the main screen and its list are shown after.</summary>
