@@ -12,7 +12,6 @@ using Android.App;
 using Android.Widget;
 using Microsoft.AspNet.SignalR.Client;
 using Newtonsoft.Json;
-using PrivateMessaging.Models;
 using PrivateMessaging.Models.Database;
 using PrivateMessaging.Models.Enums;
 using PrivateMessaging.Models.WebApi;

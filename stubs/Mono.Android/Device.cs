@@ -82,6 +82,10 @@ namespace Android
             Invoke(() =>
             {
                 App = appAssembly;
+                string dir = System.AppContext.BaseDirectory;
+                Package = (string)XDocument.Load(Path.Combine(dir, "Properties", "AndroidManifest.xml")).Root.Attribute("package");
+                Strings = XDocument.Load(Path.Combine(dir, "Resources", "values", "Strings.xml")).Root.Elements("string")
+                    .ToDictionary(e => (string)e.Attribute("name"), e => e.Value);
                 Reset();
                 lock (Log) { Log.Clear(); }
                 return 0;
@@ -92,10 +96,6 @@ namespace Android
         static void Reset()
         {
             Generation++;
-            string dir = System.AppContext.BaseDirectory;
-            Package = (string)XDocument.Load(Path.Combine(dir, "Properties", "AndroidManifest.xml")).Root.Attribute("package");
-            Strings = XDocument.Load(Path.Combine(dir, "Resources", "values", "Strings.xml")).Root.Elements("string")
-                .ToDictionary(e => (string)e.Attribute("name"), e => e.Value);
             Stack.Clear(); Services.Clear(); Receivers.Clear(); Notifications.Clear();
             Dialog = null; Menu = null; InBackground = false;
             AppContext = new Application();
