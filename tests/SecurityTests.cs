@@ -22,10 +22,17 @@ namespace PrivateMessaging.Tests
         {
             var receiver = NewKeySet();
             string publicKey = receiver.PublicKeyXML;
-            var encrypted = NewKeySet().EncryptMessage("hello there", publicKey);
+            var sender = NewKeySet();
+            string senderKey = sender.PublicKeyXML;
+            var encrypted = sender.EncryptMessage("hello there", publicKey);
 
             Assert.NotEqual("hello there", encrypted.Message);
             Assert.Equal("hello there", receiver.DecryptMessage(encrypted));
+            // The sender keeps its own key set.
+            Assert.Equal(senderKey, sender.PublicKeyXML);
+            sender.CreateNewRSAKeySet();
+            // Text beyond ASCII comes back as it was.
+            Assert.Equal("olá, Zoë: 5 €", receiver.DecryptMessage(sender.EncryptMessage("olá, Zoë: 5 €", publicKey)));
 
             // A private key saved from PrivateKeyXML and loaded into a new controller decrypts it too.
             var restored = new SecurityController();
@@ -66,6 +73,8 @@ namespace PrivateMessaging.Tests
 
             Assert.Equal("", des.Decrypt("this is not base64!", "passphrase"));
             Assert.NotNull(failure);
+            // With nobody listening, the failure reaches the caller instead of an empty text.
+            Assert.Throws<FormatException>(() => new MD5DESController().Decrypt("this is not base64!", "passphrase"));
         }
     }
 }

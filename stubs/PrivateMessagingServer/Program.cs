@@ -89,7 +89,6 @@ namespace PrivateMessagingServer
             {
                 security.CreateNewRSAKeySet();
             }
-            // Kept here: PublicKeyXML changes once EncryptMessage has loaded a client's key.
             publicKey = security.PublicKeyXML;
         }
 

@@ -22,8 +22,11 @@ namespace PrivateMessaging.RSA.Controllers
 			DES.Key = MD5Hash(key);
 			string keyValue = Encoding.ASCII.GetString(DES.Key);
 			DES.Mode = CipherMode.ECB;
-			byte[] Buffer = Encoding.ASCII.GetBytes(stringToEncrypt);
-			return new MD5DESEncryptionResult(keyValue, Convert.ToBase64String(DES.CreateEncryptor().TransformFinalBlock(Buffer, 0, Buffer.Length)));
+			byte[] Buffer = Encoding.UTF8.GetBytes(stringToEncrypt);
+			using (ICryptoTransform encryptor = DES.CreateEncryptor())
+			{
+				return new MD5DESEncryptionResult(keyValue, Convert.ToBase64String(encryptor.TransformFinalBlock(Buffer, 0, Buffer.Length)));
+			}
 		}
 
 		public string Decrypt(string encryptedString, string DecryptedKey)
@@ -33,13 +36,20 @@ namespace PrivateMessaging.RSA.Controllers
 				DES.Key = MD5Hash(DecryptedKey);
 				DES.Mode = CipherMode.ECB;
 				byte[] Buffer = Convert.FromBase64String(encryptedString);
-				return Encoding.ASCII.GetString(DES.CreateDecryptor().TransformFinalBlock(Buffer, 0, Buffer.Length));
+				using (ICryptoTransform decryptor = DES.CreateDecryptor())
+				{
+					return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(Buffer, 0, Buffer.Length));
+				}
 			}
 			catch (Exception ex)
 			{
 				if (DecryptionFailed != null)
 				{
 					DecryptionFailed(this, ex);
+				}
+				else
+				{
+					throw;
 				}
 			}
 			return "";

@@ -81,10 +81,14 @@ namespace PrivateMessaging.RSA.Controllers
 		/// and the symmetric encrypted message </returns>
 		public MessageResult EncryptMessage(string Message, string PublicKey)
 		{
-			RSAController.FromXmlString(PublicKey);
-			string symetricKey = Guid.NewGuid().ToString();
-			MD5DESEncryptionResult SymetricEncryptionResult = DESController.Encrypt(Message, symetricKey);
-			return new MessageResult(EncryptKey(symetricKey), SymetricEncryptionResult.Message);
+			// The recipient's key goes into a controller of its own, so this one keeps its key set.
+			using (RSACryptoServiceProvider publicKeyController = new RSACryptoServiceProvider())
+			{
+				publicKeyController.FromXmlString(PublicKey);
+				string symetricKey = Guid.NewGuid().ToString();
+				MD5DESEncryptionResult SymetricEncryptionResult = DESController.Encrypt(Message, symetricKey);
+				return new MessageResult(EncryptKey(symetricKey, publicKeyController), SymetricEncryptionResult.Message);
+			}
 		}
 
 		public string KeyUsed
@@ -112,12 +116,12 @@ namespace PrivateMessaging.RSA.Controllers
 		#region Private Properties and methods
 
 
-		private string EncryptKey(string Key)
+		private string EncryptKey(string Key, RSACryptoServiceProvider publicKeyController)
 		{
 			string resultString = string.Empty;
 			byte[] Plaintext = null;
 			Plaintext = Encoder.GetBytes(Key);
-			return Convert.ToBase64String(RSAController.Encrypt(Plaintext, true));
+			return Convert.ToBase64String(publicKeyController.Encrypt(Plaintext, true));
 		}
 
 		private string DecryptKey(string Key)
