@@ -110,6 +110,11 @@ namespace PrivateMessaging.Tests
             Do("type txtPinOnRegisterPage 12345678");
             Do("click btnAuthenticateOnRegisterPage");
             Expect("toast: Failed to find existing account.");
+            Expect("progress hidden");
+            // A PIN past the range of a number is refused without ending the app.
+            Do("type txtPinOnRegisterPage 99999999999");
+            Do("click btnAuthenticateOnRegisterPage");
+            Expect("progress hidden");
             Assert.Null(Database().getConfiguredUser());
         }
 
@@ -123,7 +128,12 @@ namespace PrivateMessaging.Tests
             Do("type txtPinOnPinPage 87654321");
             Do("key txtPinOnPinPage done");
             Expect("toast: Invalid PIN.");
+            Expect("progress hidden");
             Assert.Equal("Invalid PIN.", Error(Resource.Id.txtPinOnPinPage));
+            // Done with no PIN typed is refused without ending the app.
+            Do("type txtPinOnPinPage");
+            Do("key txtPinOnPinPage done");
+            Expect("progress hidden");
             Do("type txtPinOnPinPage " + user.Pin);
             Do("key txtPinOnPinPage done");
             Screen<MainActivity>();

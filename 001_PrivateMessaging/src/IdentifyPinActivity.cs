@@ -74,9 +74,9 @@ namespace PrivateMessaging
 
             WebApiAuthRegisterModel apiRegistration = new WebApiAuthRegisterModel();
             apiRegistration.Username = SharedContentModel.serviceBinder.getPrivateMessagingService().Controllers.user.Username;
-            apiRegistration.Pin = Convert.ToInt32(txtPin.Text);
             try
             {
+                apiRegistration.Pin = Convert.ToInt32(txtPin.Text);
                 WebApiAuthRegisterResponseModel response = await apiRegistration.postObject<WebApiAuthRegisterResponseModel>( EActionType.Authentication, "auth");
                 if (response.UserId == 0)
                 {
@@ -96,6 +96,7 @@ namespace PrivateMessaging
             }
             catch (Exception ex)
             {
+                Toast.MakeText(this, ex.Message, ToastLength.Long).Show();
             }
             progress.Hide();
         }

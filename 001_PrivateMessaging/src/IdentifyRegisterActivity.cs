@@ -82,8 +82,8 @@ namespace PrivateMessaging
 
                 WebApiAuthRegisterModel apiRegistration = new WebApiAuthRegisterModel();
                 apiRegistration.Username = txtUsername.Text;
-                apiRegistration.Pin = Convert.ToInt32(txtPin.Text);
                 try {
+                    apiRegistration.Pin = Convert.ToInt32(txtPin.Text);
                     WebApiAuthRegisterResponseModel response = await apiRegistration.postObject<WebApiAuthRegisterResponseModel>(EActionType.Authentication, "auth");
                     if (response.UserId == 0)
                     {
@@ -104,6 +104,7 @@ namespace PrivateMessaging
                 }
                 catch (Exception ex)
                 {
+                    Toast.MakeText(this, ex.Message, ToastLength.Long).Show();
                 }
                 progress.Hide();
             }
@@ -156,9 +157,9 @@ namespace PrivateMessaging
 
                 WebApiAuthRegisterModel apiRegistration = new WebApiAuthRegisterModel();
                 apiRegistration.Username = txtUsername.Text;
-                apiRegistration.Pin = Convert.ToInt32(txtPin.Text);
                 try
                 {
+                    apiRegistration.Pin = Convert.ToInt32(txtPin.Text);
                     WebApiAuthRegisterResponseModel response = await apiRegistration.postObject<WebApiAuthRegisterResponseModel>(EActionType.Registration, "register");
 
                     if (response.UserId == 0)
@@ -179,6 +180,7 @@ namespace PrivateMessaging
                 }
                 catch (Exception ex)
                 {
+                    Toast.MakeText(this, ex.Message, ToastLength.Long).Show();
                 }
                 progress.Hide();
             }
