@@ -265,6 +265,9 @@ namespace PrivateMessaging.Tests
             Do("menu 0");
             WaitFor(() => Rows()[0].StartsWith("You have no messages."), "the message to go");
             Assert.Empty(user.SignIn().Messages);
+            // A tap on the placeholder row opens nothing.
+            Do("item lstViewData 0");
+            Screen<MainActivity>();
         }
 
         [Fact]

@@ -304,7 +304,8 @@ namespace PrivateMessaging
 
         private void LstView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            if (this.selectedTab == ESelectedTab.Messages)
+            // With no messages the only row is the placeholder, which opens nothing.
+            if (this.selectedTab == ESelectedTab.Messages && serverContent.Messages.Count != 0)
             {
                 // The click position is used directly as an index into serverContent.Messages.
                 // This depends on the newest-first order shared with messagesList.
@@ -353,8 +354,12 @@ namespace PrivateMessaging
                 {
                     var currentContact = serverContent.Users.Where(row => row.Id == this.serverContent.Contacts[i]).FirstOrDefault();
                     // Dictionary.Add throws on a duplicate key, so each contact id must appear
-                    // only once in Contacts.
-                    users.Add(currentContact.Id, currentContact.Username);
+                    // only once in Contacts. Contacts without a matching user are skipped, as in
+                    // the contacts list.
+                    if (currentContact != null)
+                    {
+                        users.Add(currentContact.Id, currentContact.Username);
+                    }
                 }
                 // The menu is sorted by username, and j is the order value passed to menu.Add so
                 // that the items display alphabetically.
@@ -377,9 +382,9 @@ namespace PrivateMessaging
             var menuItemId = item.ItemId;
             if (selectedTab == ESelectedTab.Contacts)
             {
-                // The contact id is taken by position in Contacts. This assumes every contact
-                // rendered a row.
-                int contactId = serverContent.Contacts[info.Position];
+                // The contact id is taken by position among the contacts that rendered a row,
+                // those with a matching user.
+                int contactId = serverContent.Contacts.Where(id => serverContent.Users.Any(row => row.Id == id)).ElementAt(info.Position);
                 if (menuItemId == 0)
                 {
                     this.contextMenuFromButton = false;
