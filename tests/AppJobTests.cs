@@ -316,8 +316,11 @@ namespace PrivateMessaging.Tests
             var sender = new Peer("ben");
             SignIn(user);
             Do("home");
+            sender.Send(user, "first while away");
+            Expect("notification: Private Messaging: You have received a new message.");
+            // Each notification opens its own message.
             sender.Send(user, "while away");
-            OpenTheNotificationBehindThePin(user, "while away");
+            OpenTheNotificationBehindThePin(user, "while away", 1);
 
             Do("back");
             Screen<MainActivity>();

@@ -118,11 +118,11 @@ namespace PrivateMessaging.Tests
             });
         }
 
-        /// <summary>Waits for the new message's notification and opens it: the PIN screen, then the message with text.</summary>
-        public static void OpenTheNotificationBehindThePin(Peer user, string text)
+        /// <summary>Waits for the new message's notification and opens the one at index: the PIN screen, then the message with text.</summary>
+        public static void OpenTheNotificationBehindThePin(Peer user, string text, int index = 0)
         {
             Expect("notification: Private Messaging: You have received a new message.");
-            Do("notification 0");
+            Do("notification " + index);
             Screen<IdentifyPinActivity>();
             Do("type txtPinOnPinPage " + user.Pin);
             Do("key txtPinOnPinPage done");

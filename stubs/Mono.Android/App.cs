@@ -46,9 +46,11 @@ namespace Android.App
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
+        protected virtual void OnDestroy() { }
         internal void Create() { OnCreate(null); }
         internal void Resume() { OnResume(); }
         internal void Pause() { OnPause(); }
+        internal void Destroy() { OnDestroy(); }
 
         public virtual void OnBackPressed() { Finish(); }
 
@@ -199,6 +201,16 @@ namespace Android.App
     public class PendingIntent
     {
         internal List<Intent> intents;
+        internal string key;
+        internal bool oneShot, canceled;
+
+        /// <summary>Starts the intents; a one-shot pending intent is canceled then, and starts nothing again.</summary>
+        internal void Send()
+        {
+            if (canceled) return;
+            if (oneShot) { canceled = true; Device.PendingIntents.Remove(key); }
+            foreach (var i in intents) Device.AppContext.StartActivity(i);
+        }
     }
 
     public class TaskStackBuilder
@@ -208,7 +220,16 @@ namespace Android.App
         // No activity of the app declares a parent, so there is nothing to add.
         public TaskStackBuilder AddParentStack(Java.Lang.Class sourceActivityClass) { return this; }
         public TaskStackBuilder AddNextIntent(Intent nextIntent) { intents.Add(nextIntent); return this; }
-        public PendingIntent GetPendingIntent(int requestCode, PendingIntentFlags flags) { return new PendingIntent { intents = intents }; }
+        // As on Android, a pending intent is found again by its request code, flags and last intent's class, whatever
+        // the extras: the one made first is given back, with its own extras.
+        public PendingIntent GetPendingIntent(int requestCode, PendingIntentFlags flags)
+        {
+            string key = requestCode + " " + flags + " " + intents.Last().Component;
+            PendingIntent pending;
+            if (!Device.PendingIntents.TryGetValue(key, out pending))
+                Device.PendingIntents[key] = pending = new PendingIntent { intents = intents, key = key, oneShot = flags.HasFlag(PendingIntentFlags.OneShot) };
+            return pending;
+        }
     }
 
     public class Notification
@@ -225,7 +246,7 @@ namespace Android.App
         public void Open()
         {
             if (autoCancel) Device.Notifications.Remove(this);
-            foreach (var i in intent.intents) Device.AppContext.StartActivity(i);
+            intent.Send();
         }
 
         public class Builder

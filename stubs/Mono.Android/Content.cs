@@ -55,6 +55,11 @@ namespace Android.Content
             Device.RunOnUi(() => Device.Receivers.Add(new KeyValuePair<BroadcastReceiver, IntentFilter>(receiver, filter)));
             return null;
         }
+
+        public void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            Device.RunOnUi(() => Device.Receivers.RemoveAll(r => r.Key == receiver));
+        }
     }
 
     public class Intent

@@ -32,6 +32,7 @@ namespace Android
         internal static bool InBackground;
         internal static Context AppContext;
         public static List<Notification> Notifications = new List<Notification>();
+        internal static Dictionary<string, PendingIntent> PendingIntents = new Dictionary<string, PendingIntent>();
         public static List<string> Log = new List<string>();
 
         public static Activity Top { get { return Stack.LastOrDefault(); } }
@@ -96,7 +97,7 @@ namespace Android
         static void Reset()
         {
             Generation++;
-            Stack.Clear(); Services.Clear(); Receivers.Clear(); Notifications.Clear();
+            Stack.Clear(); Services.Clear(); Receivers.Clear(); Notifications.Clear(); PendingIntents.Clear();
             Dialog = null; Menu = null; InBackground = false;
             AppContext = new Application();
             // A new process starts the app's static fields at their defaults.
@@ -237,6 +238,7 @@ namespace Android
         {
             if (Top != null && Top.finishing) Pause(Top);
             bool any = Stack.Count > 0;
+            foreach (var activity in Stack.Where(a => a.finishing).ToList()) activity.Destroy();
             Stack.RemoveAll(a => a.finishing);
             if (Stack.Count == 0) { if (any) Print("app closed"); return; }
             if (!Top.resumed && !InBackground) Resume(Top);

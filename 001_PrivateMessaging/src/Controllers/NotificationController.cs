@@ -22,9 +22,9 @@ namespace PrivateMessaging.Controllers
             stackBuilder.AddParentStack(Java.Lang.Class.FromType(typeof(intentType)));
             stackBuilder.AddNextIntent(intent);
 
-            // Request code 0 is shared by every notification, and OneShot means the intent can be
-            // used only once.
-            var pendingIntent = stackBuilder.GetPendingIntent(0, PendingIntentFlags.OneShot);
+            // The id is the request code, so each notification gets a pending intent of its own with
+            // its own extra, and OneShot means the intent can be used only once.
+            var pendingIntent = stackBuilder.GetPendingIntent(id, PendingIntentFlags.OneShot);
 
             Notification notification = new Notification.Builder(context)
                 .SetContentIntent(pendingIntent)
