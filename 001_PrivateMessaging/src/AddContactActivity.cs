@@ -102,7 +102,19 @@ namespace PrivateMessaging
             progress.SetCancelable(false);
             progress.Show();
 
-            await apiModel.postObject<WebApiResponseModel>(EActionType.AddContact,"contacts");
+            try
+            {
+                await apiModel.postObject<WebApiResponseModel>(EActionType.AddContact,"contacts");
+            }
+            catch (Exception ex)
+            {
+                // The contact was not added: it is taken back and the user stays on this screen.
+                SharedContentModel.serverContent.Contacts.Remove(userToAdd.Id);
+                SharedContentModel.navigatedFromAddContact = false;
+                progress.Hide();
+                Toast.MakeText(this, ex.Message, ToastLength.Long).Show();
+                return;
+            }
             progress.Hide();
 
             StartActivity(new Intent(this, typeof(MainActivity)));

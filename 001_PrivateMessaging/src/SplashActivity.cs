@@ -24,14 +24,11 @@ namespace PrivateMessaging
         private bool fromNotification = false;
         private int notificationMessageId = 0;
         public bool isBound { get; set; }
+        private BroadCastController br;
 
-        // start or startup in the opening view activity
         protected override void OnResume()
         {
             base.OnResume();
-            // Startup runs on every resume, not only on create, so returning to this screen
-            // replays the animation and the whole service sequence.
-            startup();
         }
 
         // This is the Start of the whole App
@@ -40,11 +37,20 @@ namespace PrivateMessaging
             base.OnCreate(savedInstanceState);
 
             // Register for Broadcast Event
-            BroadCastController br = new BroadCastController();
-            // The receiver is registered on every create and never unregistered here, so it lives
+            br = new BroadCastController();
+            // The receiver is registered on every create and unregistered on destroy, so it lives
             // only as long as this activity.
             RegisterReceiver(br, new Android.Content.IntentFilter(Android.Content.Intent.ActionBootCompleted));
             RegisterReceiver(br, new Android.Content.IntentFilter(Android.Content.Intent.ActionAirplaneModeChanged));
+
+            // start or startup in the opening view activity; once, not again on each resume
+            startup();
+        }
+
+        protected override void OnDestroy()
+        {
+            UnregisterReceiver(br);
+            base.OnDestroy();
         }
 
         // Startup Droid Application

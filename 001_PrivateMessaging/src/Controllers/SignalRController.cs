@@ -120,6 +120,7 @@ namespace PrivateMessaging.Controllers
             // The reconnect loop sees this on its next pass, up to one second later.
             poisonPill = true;
             waitHandle.Set();
+            hubConnection.Stop();
         }
 
         public async Task sendMessage(String message)

@@ -7,6 +7,8 @@ using PrivateMessaging.Models;
 using PrivateMessaging.Models.Enums;
 using System;
 using System.Collections.Generic;
+using Fragment = Android.Support.V4.App.Fragment;
+using FragmentManager = Android.Support.V4.App.FragmentManager;
 
 namespace PrivateMessaging.Controllers.Tabs
 {
