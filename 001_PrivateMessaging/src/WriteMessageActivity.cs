@@ -92,7 +92,17 @@ namespace PrivateMessaging
             progress.SetCancelable(false);
             progress.Show();
 
-            await message.postObject<WebApiResponseModel>(EActionType.SendMessage, "messages");
+            try
+            {
+                await message.postObject<WebApiResponseModel>(EActionType.SendMessage, "messages");
+            }
+            catch (Exception ex)
+            {
+                // The message was not sent: the user stays on this screen with the text.
+                progress.Hide();
+                Toast.MakeText(this, ex.Message, ToastLength.Long).Show();
+                return;
+            }
             progress.Hide();
 
             Toast.MakeText(this, "Message sent.", ToastLength.Short).Show();
