@@ -34,6 +34,7 @@ namespace PrivateMessaging.Controllers
                         serviceCtrl.startService<PrivateMessagingService>(context,
                             "com.privatemessaging.privatemessaging");
                     }
+                    databaseController.close();
                 }
             }
             catch (Exception ex)

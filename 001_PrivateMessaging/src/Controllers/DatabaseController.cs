@@ -121,5 +121,10 @@ namespace PrivateMessaging.Controllers
             });
         }
 
+        public void close()
+        {
+            dbConnection.Close();
+        }
+
     }
 }
