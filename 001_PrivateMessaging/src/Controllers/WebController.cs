@@ -37,7 +37,7 @@ namespace PrivateMessaging.Controllers
                 await Task.Delay(5000);
                 Uri uri = new Uri(url);
 
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 // Body is sent as form-urlencoded UTF-8 text; content is not encoded here, so
                 // callers must pass it ready-formatted.
                 var httpContent = new StringContent(content, Encoding.UTF8, "application/x-www-form-urlencoded");
