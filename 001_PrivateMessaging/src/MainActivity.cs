@@ -426,7 +426,7 @@ namespace PrivateMessaging
                                 itemView.FindViewById<ImageView>(Resource.Id.listRowItemAvatar).SetImageResource(itemInstance.Image);
                                 return itemView;
                             });
-                            progress.Hide();
+                            progress.Dismiss();
                         });
                     });
                 }
@@ -475,7 +475,7 @@ namespace PrivateMessaging
                                     itemView.FindViewById<ImageView>(Resource.Id.listRowItemAvatar).SetImageResource(itemInstance.Image);
                                     return itemView;
                                 });
-                                progress.Hide();
+                                progress.Dismiss();
                             });
                         });
                     }

@@ -153,6 +153,7 @@ namespace Android.App
             if (showing) Device.Print("progress hidden");
             showing = false;
         }
+        public void Dismiss() { Hide(); }
     }
 
     public class AlertDialog
