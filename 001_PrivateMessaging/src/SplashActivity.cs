@@ -71,7 +71,7 @@ namespace PrivateMessaging
                 logoFadeInAnimation.Duration = 1000;
 
                 // Run Fade Animation as it Completes LogoFadeInAnimation
-                logoFadeInAnimation.AnimationEnd += async (senderXXX, eXXX) =>
+                logoFadeInAnimation.AnimationEnd += async (sender, e) =>
                 {
                     try
                     {
