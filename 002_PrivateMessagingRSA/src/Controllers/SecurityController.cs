@@ -118,18 +118,14 @@ namespace PrivateMessaging.RSA.Controllers
 
 		private string EncryptKey(string Key, RSACryptoServiceProvider publicKeyController)
 		{
-			string resultString = string.Empty;
-			byte[] Plaintext = null;
-			Plaintext = Encoder.GetBytes(Key);
+			byte[] Plaintext = Encoder.GetBytes(Key);
 			return Convert.ToBase64String(publicKeyController.Encrypt(Plaintext, true));
 		}
 
 		private string DecryptKey(string Key)
 		{
-			string resultString = string.Empty;
-			byte[] plaintext = null;
 			byte[] encrypted = Convert.FromBase64String(Key);
-			plaintext = RSAController.Decrypt(encrypted, true);
+			byte[] plaintext = RSAController.Decrypt(encrypted, true);
 			return Encoder.GetString(plaintext);
 		}
 		#endregion
