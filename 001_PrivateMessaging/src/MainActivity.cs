@@ -325,7 +325,6 @@ namespace PrivateMessaging
                     // offers no actions.
                     if (this.serverContent.Contacts.Count != 0)
                     {
-                        AdapterView.AdapterContextMenuInfo info = (AdapterView.AdapterContextMenuInfo)menuInfo;
                         menu.SetHeaderTitle("Contact Actions");
                         // Item ids 0 and 1 are checked by value in OnContextItemSelected.
                         // Renumbering them means changing both places.
@@ -347,7 +346,6 @@ namespace PrivateMessaging
             }
             else if(v.Id == Resource.Id.btnAddNewMessageOrContact)
             {
-                AdapterView.AdapterContextMenuInfo info = (AdapterView.AdapterContextMenuInfo)menuInfo;
                 menu.SetHeaderTitle("Select Contact");
                 Dictionary<int, string> users = new Dictionary<int, string>();
                 for (int i = 0; i < this.serverContent.Contacts.Count; i++)

@@ -25,7 +25,7 @@ namespace PrivateMessaging.Controllers
         /// </summary>
         public async Task<bool> initialize()
         {
-            SQLite.SQLiteConnection connectionInstance = await Task.Run(()=> {
+            dbConnection = await Task.Run(()=> {
 
                 try
                 {
@@ -40,7 +40,6 @@ namespace PrivateMessaging.Controllers
                 }
 
             });
-            dbConnection = connectionInstance;
             
             if(dbConnection == null)
             {
@@ -92,15 +91,13 @@ namespace PrivateMessaging.Controllers
         {
             try
             {
-                dbConnection.Table<tableType>();
                 // Count before First, because First throws on an empty table.
                 if (dbConnection.Table<tableType>().Count() == 0)
                 {
                     return default(tableType);
                 }
 
-                var entry = dbConnection.Table<tableType>().First();
-                return entry;
+                return dbConnection.Table<tableType>().First();
             }
             catch (Exception ex)
             {

@@ -21,9 +21,6 @@ namespace PrivateMessaging.Controllers
                                             GetSystemService(Context.ActivityService);
                 if (man != null)
                 {
-                    List<ActivityManager.RunningServiceInfo> services = 
-                        man.GetRunningServices(Int32.MaxValue).ToList();
-
                     ActivityManager.RunningServiceInfo ServiceInfo = 
                         man.GetRunningServices(Int32.MaxValue)
                         .Where(row => row.Service.PackageName == serviceName)
@@ -60,8 +57,6 @@ namespace PrivateMessaging.Controllers
                 ActivityManager man = (ActivityManager)context.GetSystemService(Context.ActivityService);
                 if (man != null)
                 {
-                    List<ActivityManager.RunningServiceInfo> services = man.GetRunningServices(Int32.MaxValue).ToList();
-
                     ActivityManager.RunningServiceInfo ServiceInfo = man.GetRunningServices(Int32.MaxValue).
                         Where(row => row.Service.PackageName == serviceName).
                         FirstOrDefault();

@@ -41,14 +41,11 @@ namespace PrivateMessaging.Controllers
                 // Body is sent as form-urlencoded UTF-8 text; content is not encoded here, so
                 // callers must pass it ready-formatted.
                 var httpContent = new StringContent(content, Encoding.UTF8, "application/x-www-form-urlencoded");
-                HttpResponseMessage result = null;
-
-                result = await httpClient.PostAsync(uri, httpContent);
+                HttpResponseMessage result = await httpClient.PostAsync(uri, httpContent);
 
                 if (result.IsSuccessStatusCode)
                 {
-                    string x = await result.Content.ReadAsStringAsync();
-                    return x;
+                    return await result.Content.ReadAsStringAsync();
                 }
                 else
                 {
@@ -59,7 +56,6 @@ namespace PrivateMessaging.Controllers
             {
                 // Any failure, including a non-success status, makes this method return null
                 // instead of throwing.
-                ex.ToString();
                 return null;
             }
         }
