@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.App;
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace PrivateMessaging.Controllers
